@@ -89,7 +89,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing enum " + m_enumName + " to .apl file.");

@@ -56,7 +56,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing library " + m_libraryName + " to .apl file.");

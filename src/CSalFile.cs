@@ -136,7 +136,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing to file.");
@@ -594,7 +594,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing Enum Definitions section to .apl file.");
@@ -626,7 +626,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing External Library Definitions section to .apl file.");
@@ -660,7 +660,7 @@ namespace SalCDK
             catch (Exception e)
             {
                 if (e is CSalException)
-                    throw (CSalException)e;
+                    throw e;
                 else
                 {
                     CSalException sale = new CSalException(e, "Error writing Class Definitions section to .apl file.");
