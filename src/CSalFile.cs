@@ -197,11 +197,11 @@ namespace SalCDK
             try
             {
                 Process[] allProcesses = Process.GetProcesses();
-                Process tdPRocess = allProcesses.FirstOrDefault(proc => proc.ProcessName.ToLower() == CUR_TD_EXE.ToLower());
+                Process tdProcess = allProcesses.FirstOrDefault(proc => proc.ProcessName.ToLower() == CUR_TD_EXE.ToLower());
 
-                if (tdPRocess != null)
+                if (tdProcess != null)
                 {
-                    string strEXEpath = tdPRocess.MainModule.FileName;
+                    string strEXEpath = tdProcess.MainModule.FileName;
 
                     // Path to open file may have spaces, need to add escape quotes.
                     if (strEXEpath.Contains(" "))

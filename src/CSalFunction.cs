@@ -58,7 +58,7 @@ namespace SalCDK
         /// pre:    Valid string of Sal code and valid indentation level
         /// post:   New LineOfCode object has been added to this function's list of LinesOfCode
         /// </summary>
-        /// <param name="lineOfCode">LineOfCode to add</param>
+        /// <param name="pLineOfCode">Sal code to add</param>
         /// <param name="pLevel">Indentation level</param>
         public void AddLine(string pLineOfCode, int pLevel)
         {
@@ -140,10 +140,10 @@ namespace SalCDK
         /// <param name="level">Indentation level</param>
         internal void Save(StreamWriter writer, int level, bool isGlobal)
         {
-            long maxIndent;
+            long previousIndent;
             int i;
-            long childL;
-            string ss;
+            long lineLevel;
+            string headLine;
 
             CSalException ex;
 
@@ -216,32 +216,32 @@ namespace SalCDK
 
                 if (m_lines.Count > 0)
                 {
-                    maxIndent = m_lines[0].IndentLevel;
+                    previousIndent = m_lines[0].IndentLevel;
                     for (i = 1; i < m_lines.Count; i++)  // index 0 is skipped since code lines never start above zero indent.
                     {
-                        if (m_lines[i].IndentLevel > maxIndent)
+                        if (m_lines[i].IndentLevel > previousIndent)
                         {
                             m_lines[i - 1].SetChildLines(true);
                         }
-                        maxIndent = m_lines[i].IndentLevel;
+                        previousIndent = m_lines[i].IndentLevel;
                     }
                     writer.WriteLine(".head " + level.ToString() + " +  Actions");
                     level++;
                     foreach (LineOfCode line in m_lines)
                     {
                         // indent them an extra space per the file format.
-                        childL = level + line.IndentLevel;
-                        ss = ".head " + childL.ToString();
+                        lineLevel = level + line.IndentLevel;
+                        headLine = ".head " + lineLevel.ToString();
                         if (line.hasChildLines)
                         {
-                            ss = ss + " +  ";
+                            headLine = headLine + " +  ";
                         }
                         else
                         {
-                            ss = ss + " -  ";
+                            headLine = headLine + " -  ";
                         }
-                        ss = ss + line.Text;
-                        writer.WriteLine(ss);
+                        headLine = headLine + line.Text;
+                        writer.WriteLine(headLine);
                     }
                 }
                 else
@@ -271,48 +271,48 @@ namespace SalCDK
         /// <param name="line">Sal line to break</param>
         private void BreakupLineOfCode(ref string line)
         {
-            string breaker = line;
+            string remainder = line;
             string newLines = string.Empty;
-            int posB = 0;
+            int spacePos = 0;
             int startP = 0;
             bool lastLine = false;
 
             try
             {
 
-                while (posB > -1)
+                while (spacePos > -1)
                 {
-                    posB = breaker.IndexOf(" ", startP);
-                    if (posB == -1)
+                    spacePos = remainder.IndexOf(" ", startP);
+                    if (spacePos == -1)
                     {
                         lastLine = true;
-                        posB = breaker.Length;
+                        spacePos = remainder.Length;
                     }
-                    if (posB > MAX_LINE_LENGTH)
+                    if (spacePos > MAX_LINE_LENGTH)
                     {
                         if (startP < 20)
                         {
-                            if (breaker.LastIndexOf(",", MAX_LINE_LENGTH) > 0)
+                            if (remainder.LastIndexOf(",", MAX_LINE_LENGTH) > 0)
                             {
-                                startP = breaker.LastIndexOf(",", MAX_LINE_LENGTH) + 1;
+                                startP = remainder.LastIndexOf(",", MAX_LINE_LENGTH) + 1;
                             }
                             else
                             {
                                 startP = MAX_LINE_LENGTH;
                             }
                         }
-                        newLines += breaker.Substring(0, startP) + Environment.NewLine;
-                        breaker = breaker.Substring(startP);
+                        newLines += remainder.Substring(0, startP) + Environment.NewLine;
+                        remainder = remainder.Substring(startP);
 
-                        if (breaker.Length <= MAX_LINE_LENGTH)
+                        if (remainder.Length <= MAX_LINE_LENGTH)
                         {
-                            newLines += breaker;
-                            posB = -1;
+                            newLines += remainder;
+                            spacePos = -1;
                             break;
                         }
                         else
                         {
-                            posB = 0;
+                            spacePos = 0;
                             startP = 0;
                         }
 
@@ -321,10 +321,10 @@ namespace SalCDK
                     {
                         if (lastLine)
                         {
-                            newLines += breaker;
+                            newLines += remainder;
                             break;
                         }
-                        startP = posB + 1;
+                        startP = spacePos + 1;
                     }
                 }
                 line = newLines;
